@@ -736,7 +736,7 @@ namespace CpuUsageAPI
 			if( checkBox1.Checked )
 			{
 				// 仅显示 IIS 工作者进程
-				foreach( ListViewItem li in ProcessView.Items )
+				foreach( ListViewItem li in new ArrayList(ProcessView.Items) )
 				{
 					if( li.SubItems[0].Text.ToLower() != "w3wp.exe" )
 					{
@@ -1339,7 +1339,7 @@ namespace CpuUsageAPI
 			if (this.checkBox1.Checked)
 			{
 				// 仅显示 IIS 工作者进程
-				foreach (ListViewItem li in ProcessView.Items)
+				foreach (ListViewItem li in new ArrayList(ProcessView.Items))
 				{
 					if (li.SubItems[0].Text.ToLower() != "w3wp.exe")
 					{
