@@ -991,7 +991,7 @@ namespace CpuUsageAPI
                                 // "Single_AppPool_For_Shop_Date_20240105_OLD_Pool3". ReBackDoSite
                                 // splits names on "_Date_", an 8-digit date and "_OLD_", so this
                                 // format and those patterns must change together.
-                                string NewPoolName = "Single_AppPool_For_" + SiteName + "_Date_" + System.DateTime.Now.ToString("yyyyMMdd_OLD_" + spc.GetOldAPPPName(MaxPoolName));
+                                string NewPoolName = "Single_AppPool_For_" + SiteName + "_Date_" + System.DateTime.Now.ToString("yyyyMMdd") + "_OLD_" + spc.GetOldAPPPName(MaxPoolName);
                                 if (!isReg.TxtOrRegistr())
                                     return;
                                 //如果创建池成功，则转到该池

@@ -23,7 +23,7 @@ namespace System.Management
 			ArrayList list = new ArrayList();
 			Match m = Regex.Match(QueryString, @"^\s*SELECT\s+.+\s+FROM\s+Win32_Process\s+WHERE\s+ProcessId\s*=\s*'?(\d+)'?\s*$", RegexOptions.IgnoreCase);
 			if (!m.Success)
-				throw new ManagementException("Invalid query");
+				throw new ArgumentException("Unsupported query: " + QueryString);
 			string file = "/proc/" + m.Groups[1].Value + "/cmdline";
 			if (File.Exists(file))
 			{
@@ -66,16 +66,9 @@ namespace System.Management
 			get
 			{
 				if (string.Compare(propertyName, "CommandLine", true) != 0)
-					throw new ManagementException("Not found");
+					throw new ArgumentException("Not found: " + propertyName);
 				return CommandLine;
 			}
-		}
-	}
-
-	public class ManagementException : Exception
-	{
-		public ManagementException(string message) : base(message)
-		{
 		}
 	}
 }
