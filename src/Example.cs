@@ -435,6 +435,7 @@ namespace CpuUsageAPI
             this.最小化ToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.M)));
             this.最小化ToolStripMenuItem.Size = new System.Drawing.Size(154, 22);
             this.最小化ToolStripMenuItem.Text = "最小化";
+            this.最小化ToolStripMenuItem.Click += new System.EventHandler(this.最小化ToolStripMenuItem_Click);
             // 
             // toolStripSeparator6
             // 
@@ -1113,6 +1114,12 @@ namespace CpuUsageAPI
 		{
 			Close();
 
+		}
+
+		private void 最小化ToolStripMenuItem_Click(object sender, System.EventArgs e)
+		{
+			this.WindowState = FormWindowState.Minimized;
+			this.Hide();
 		}
 
 		private void 刷新进程ToolStripMenuItem1_Click(object sender, System.EventArgs e)

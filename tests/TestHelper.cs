@@ -1,7 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Microsoft.Win32;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -31,6 +33,33 @@ namespace IISGost.Tests
 		public static Process Start(string file, string args)
 		{
 			return Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false });
+		}
+
+		/// <summary>
+		/// Runs the action, closing each message box it shows; returns how many there were
+		/// </summary>
+		public static int ClosingMessageBoxes(Action action)
+		{
+			int Count = 0;
+			Timer t = new Timer { Interval = 200 };
+			t.Tick += delegate
+			{
+				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+				{
+					f.Close();
+					Count++;
+				}
+			};
+			t.Start();
+			try
+			{
+				action();
+			}
+			finally
+			{
+				t.Stop();
+			}
+			return Count;
 		}
 
 		public static string Stubs
