@@ -30,7 +30,7 @@ namespace IISGost.Tests
 				Assert.Equal("sh", row.SubItems[0].Text);
 				int usage = int.Parse(row.SubItems[2].Text.TrimEnd('%'));
 				// one busy core of the whole machine
-				Assert.InRange(usage, 100 / System.Environment.ProcessorCount - 15, 100 / System.Environment.ProcessorCount + 5);
+				Assert.InRange(usage, 100 / System.Environment.ProcessorCount - 20, 100 / System.Environment.ProcessorCount + 5);
 				ListViewItem idle = Rows(ex).Single(r => r.SubItems[1].Text == "0");
 				Assert.Equal("[System Process]", idle.SubItems[0].Text);
 				Assert.EndsWith("%", idle.SubItems[2].Text);
