@@ -83,9 +83,7 @@ namespace IISGost.Tests
 		public void TrayExitRestoresPoolsDeletesOnlyAppPoolLogsOlderThanTwoMonthsAndCloses()
 		{
 			TestHelper.InOutputFolder();
-			File.WriteAllText("MetaBase.xml", "<configuration><MBProperty><IIsWebService Location=\"/LM/W3SVC\"/><IIsApplicationPools Location=\"/LM/W3SVC/AppPools\"/>"
-				+ "<IIsApplicationPool Location=\"/LM/W3SVC/AppPools/DefaultAppPool\"/><IIsApplicationPool Location=\"/LM/W3SVC/AppPools/Check_AppPool_For_1_OLD_DefaultAppPool\"/>"
-				+ "<IIsWebServer Location=\"/LM/W3SVC/1\"/><IIsWebVirtualDir Location=\"/LM/W3SVC/1/root\" AppPoolId=\"Check_AppPool_For_1_OLD_DefaultAppPool\"/></MBProperty></configuration>");
+			PoolTests.WriteMetaBase(PoolTests.Pool("Check_AppPool_For_2_OLD_ShopPool"), "Check_AppPool_For_2_OLD_ShopPool");
 			string[] files = { "LogFiles/AppPoolLog-2000-1.xml", "LogFiles/AppPoolLog-2000-2.xml", "LogFiles/Other-2000-1.xml" };
 			foreach (string f in files)
 				File.WriteAllText(f, "<Log/>");
@@ -97,7 +95,7 @@ namespace IISGost.Tests
 			ex.Show();
 			TestHelper.Field<ToolStripMenuItem>(ex, "退出ToolStripMenuItem").PerformClick();
 			Assert.True(ex.IsDisposed);
-			Assert.Contains("AppPoolId=\"DefaultAppPool\"", File.ReadAllText("MetaBase.xml"));
+			Assert.Equal("ShopPool", PoolTests.SitePool("2"));
 			Assert.Equal(new[] { false, true, true }, files.Select(File.Exists));
 			Assert.True(File.Exists("LogFiles/AppPoolLog.xsl"));
 			File.Delete(files[1]);

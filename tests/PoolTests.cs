@@ -19,7 +19,7 @@ namespace IISGost.Tests
 		/// <summary>
 		/// Sites 1 and 12 in DefaultAppPool, site 2 in ShopPool, plus the given pool elements
 		/// </summary>
-		static void WriteMetaBase(string pools = "", string site2Pool = "ShopPool", string site12Pool = "DefaultAppPool")
+		internal static void WriteMetaBase(string pools = "", string site2Pool = "ShopPool", string site12Pool = "DefaultAppPool")
 		{
 			TestHelper.InOutputFolder();
 			File.WriteAllText("MetaBase.xml", "<configuration xmlns=\"urn:microsoft-catalog:XML_Metabase_V64_0\"><MBProperty>"
@@ -31,7 +31,7 @@ namespace IISGost.Tests
 				+ "<IIsFilters Location=\"/LM/W3SVC/Filters\"/></MBProperty></configuration>");
 		}
 
-		static string Pool(string name)
+		internal static string Pool(string name)
 		{
 			return "<IIsApplicationPool Location=\"/LM/W3SVC/AppPools/" + name + "\"/>";
 		}
@@ -43,7 +43,7 @@ namespace IISGost.Tests
 			return doc.SelectNodes("//*[@Location]").Cast<XmlElement>().FirstOrDefault(e => e.GetAttribute("Location") == location);
 		}
 
-		static string SitePool(string id)
+		internal static string SitePool(string id)
 		{
 			return Node("/LM/W3SVC/" + id + "/root").GetAttribute("AppPoolId");
 		}
