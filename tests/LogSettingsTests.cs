@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
+using System.Xml.Xsl;
 using CpuUsageAPI;
 using IniFileSystem;
 using Xunit;
@@ -25,6 +27,20 @@ namespace IISGost.Tests
 				new[] { rows[0].Text, rows[0].SubItems[2].Text, rows[0].SubItems[3].Text, rows[0].SubItems[4].Text });
 			Assert.Equal("ShopPool", rows[1].SubItems[2].Text);
 			Assert.NotEqual("", rows[1].SubItems[1].Text);
+		}
+
+		[Fact]
+		public void PoolLogOpensAsATableThroughItsStylesheet()
+		{
+			TestHelper.InOutputFolder();
+			new XmlControl().InsertAppPoolLog("DefaultAppPool", "55%", "开始处理池...DefaultAppPool");
+			XslCompiledTransform xsl = new XslCompiledTransform();
+			xsl.Load("LogFiles/AppPoolLog.xsl");
+			StringWriter html = new StringWriter();
+			xsl.Transform("LogFiles/AppPoolLog-" + DateTime.Now.Year + "-" + DateTime.Now.Month + ".xml", null, html);
+			XElement table = XDocument.Parse(html.ToString()).Descendants("table").Single();
+			Assert.Equal(new[] { "日期", "时间", "池", "CPU", "内容" }, table.Elements("tr").First().Elements("th").Select(th => th.Value));
+			Assert.Contains(table.Elements("tr").Skip(1), tr => tr.Elements("td").Last().Value == "开始处理池...DefaultAppPool");
 		}
 
 		[Fact]
