@@ -58,7 +58,8 @@ namespace CpuUsageAPI
 	}
 
 	/// <summary>
-	/// The FILETIMEs from GetProcessTimes, in 100-ns units
+	/// The FILETIMEs from GetProcessTimes, in 100-ns units; GetUsage reads only the kernel and
+	/// user times
 	/// </summary>
 	public class ProcessTimes
 	{
@@ -66,15 +67,11 @@ namespace CpuUsageAPI
 		public long RawExitTime;
 		public long RawKernelTime;
 		public long RawUserTime;
-		public DateTime CreationTime;
-		public DateTime ExitTime;
 		public TimeSpan KernelTime;
 		public TimeSpan UserTime;
 
 		public void ConvertTime()
 		{
-			CreationTime = DateTime.FromFileTime(RawCreationTime);
-			ExitTime = DateTime.FromFileTime(RawExitTime);
 			KernelTime = new TimeSpan(RawKernelTime);
 			UserTime = new TimeSpan(RawUserTime);
 		}
