@@ -668,7 +668,9 @@ namespace CpuUsageAPI
 					//“进程安全及访问权限”
 					ProcessHandle = ProcessCPU.OpenProcess(2035711, false, PE32.ID);
 					//Get the times
-					ProcessCPU.GetProcessTimes(ProcessHandle,out Times.RawCreationTime,out Times.RawExitTime,out Times.RawKernelTime,out Times.RawUserTime);
+					// A process whose times cannot be read counts as 0, not as the previous process's times
+					if (!ProcessCPU.GetProcessTimes(ProcessHandle,out Times.RawCreationTime,out Times.RawExitTime,out Times.RawKernelTime,out Times.RawUserTime))
+						Times = new ProcessTimes();
 					Times.ConvertTime();
 
 					//Look if it's a new process
@@ -985,7 +987,7 @@ namespace CpuUsageAPI
                             }
                             //判断是否可以再创建池，如果最大个数小于系统的最大可创建个数，则可创建，否则发送邮件报警
 
-                            if (spc.GetSinglePoolCount() <= MaxSinglePool)
+                            if (spc.GetSinglePoolCount() < MaxSinglePool)
                             {
                                 // The new pool name packs the site name, today's date as yyyyMMdd
                                 // and the pool it came from, e.g.
@@ -1102,12 +1104,14 @@ namespace CpuUsageAPI
 			// The size is set again before showing, because the form was hidden while minimized.
 			this.Size = new Size(572, 386);
 			this.Show();
+			this.WindowState = FormWindowState.Normal;
 		}
 
 		private void notifyIcon1_MouseDoubleClick(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			this.Size = new Size(572, 386);
 			this.Show();
+			this.WindowState = FormWindowState.Normal;
 		}
 
 		private void 退出ToolStripMenuItem1_Click(object sender, System.EventArgs e)
@@ -1319,7 +1323,9 @@ namespace CpuUsageAPI
 			}
 
 			// After the extra selection is cleared, exactly one item must be selected before the
-			// status bar and the site-list menu item are updated.
+			// status bar is updated. The site-list menu item is enabled only for a selected w3wp
+			// process that has a pool.
+			this.toolStripMenuItem2.Enabled = false;
 			if (ProcessView.SelectedItems.Count > 0 && ProcessView.SelectedItems.Count < 2)
 			{
 				this.toolStripStatusLabel1.Text = ProcessView.SelectedItems[0].SubItems[0].Text;
@@ -1401,9 +1407,11 @@ namespace CpuUsageAPI
 							//找到站点
 							DirectoryEntry root = new DirectoryEntry("IIS://localhost/w3svc/" + guIDID + "/root");
 							//转换回原来的池
-							string da = spc.ChengeSiteAppPool(OldPoolName, root).ToString();
-							//删除该池
-							hs.Add(name, null);
+							if (spc.ChengeSiteAppPool(OldPoolName, root))
+							{
+								//删除该池
+								hs.Add(name, null);
+							}
 						}
 						else
 						{

@@ -140,7 +140,7 @@ namespace ED.PoolClass
 				{
 					int ID;
 					if (Registered || (int.TryParse(SiteID, out ID) && ID < 10))
-						ChengeSiteAppPool(GetOldAPPPName(PoolName), new DirectoryEntry(W3SVC + "/" + SiteID + "/root"));
+						Emptied &= ChengeSiteAppPool(GetOldAPPPName(PoolName), new DirectoryEntry(W3SVC + "/" + SiteID + "/root"));
 					else
 						Emptied = false;
 				}

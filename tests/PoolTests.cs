@@ -120,12 +120,15 @@ namespace IISGost.Tests
 		{
 			string due = "Single_AppPool_For_Shop_Date_" + DateTime.Today.AddDays(-10).ToString("yyyyMMdd") + "_OLD_DefaultAppPool";
 			string notDue = "Single_AppPool_For_Blog_Date_" + DateTime.Today.AddDays(-9).ToString("yyyyMMdd") + "_OLD_DefaultAppPool";
-			WriteMetaBase(Pool(due) + Pool(notDue), due, notDue);
+			// site 5 has no root, so it cannot be moved back: its pool stays
+			string unmoved = "Single_AppPool_For_NoRoot_Date_" + DateTime.Today.AddDays(-10).ToString("yyyyMMdd") + "_OLD_DefaultAppPool";
+			WriteMetaBase(Pool(due) + Pool(notDue) + Pool(unmoved) + "<IIsWebServer Location=\"/LM/W3SVC/5\" ServerComment=\"NoRoot\"/>", due, notDue);
 			TestHelper.Call(new Example(), "DoRebackTimer_Tick", null, EventArgs.Empty);
 			Assert.Equal("DefaultAppPool", SitePool("2"));
 			Assert.Null(Node("/LM/W3SVC/AppPools/" + due));
 			Assert.Equal(notDue, SitePool("12"));
 			Assert.NotNull(Node("/LM/W3SVC/AppPools/" + notDue));
+			Assert.NotNull(Node("/LM/W3SVC/AppPools/" + unmoved));
 		}
 
 		[Fact]
@@ -141,8 +144,13 @@ namespace IISGost.Tests
 				ex.Show();
 				TestHelper.Call(ex, "GetUsage");
 				ListView view = TestHelper.Field<ListView>(ex, "ProcessView");
-				view.Items.Cast<ListViewItem>().Single(r => r.SubItems[1].Text == w3wp.Id.ToString()).Selected = true;
+				ListViewItem row = view.Items.Cast<ListViewItem>().Single(r => r.SubItems[1].Text == w3wp.Id.ToString());
+				row.Selected = true;
 				Assert.EndsWith(" 池为:DefaultAppPool", TestHelper.Field<ToolStripStatusLabel>(ex, "toolStripStatusLabel1").Text);
+				// with the selection cleared, 显示池的站点 is disabled
+				row.Selected = false;
+				Assert.False(TestHelper.Field<ToolStripMenuItem>(ex, "toolStripMenuItem2").Enabled);
+				row.Selected = true;
 
 				TestHelper.Call(ex, "toolStripMenuItem2_Click", null, EventArgs.Empty);
 				SiteList list = Application.OpenForms.OfType<SiteList>().Last();
