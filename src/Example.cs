@@ -953,7 +953,7 @@ namespace CpuUsageAPI
 					// TopCpuUsage and a strict >.
 					if (dv.Count >= 2)
 					{
-                        string SiteID = spc.GetSiteGuidIDByActionPoolName(MaxPoolName);
+                        string SiteID = spc.GetSiteIDByActionPoolName(MaxPoolName);
                         if (SiteID != "")
                         {
                             //得到被处理的站点
@@ -994,7 +994,7 @@ namespace CpuUsageAPI
                                 // "Single_AppPool_For_Shop_Date_20240105_OLD_Pool3". ReBackDoSite
                                 // splits names on "_Date_", an 8-digit date and "_OLD_", so this
                                 // format and those patterns must change together.
-                                string NewPoolName = "Single_AppPool_For_" + SiteName + "_Date_" + System.DateTime.Now.ToString("yyyyMMdd") + "_OLD_" + spc.GetOldAPPPName(MaxPoolName);
+                                string NewPoolName = "Single_AppPool_For_" + SiteName + "_Date_" + System.DateTime.Now.ToString("yyyyMMdd") + "_OLD_" + spc.GetOldAppPoolName(MaxPoolName);
                                 if (!isReg.TxtOrRegistr())
                                     return;
                                 //如果创建池成功，则转到该池
@@ -1004,7 +1004,7 @@ namespace CpuUsageAPI
                                     // The old pool is deleted and watching stops only after the
                                     // site has moved. If the move fails, both pools stay in place
                                     // and watching goes on.
-                                    if (spc.ChengeSiteAppPool(NewPoolName, SiteRootDir))
+                                    if (spc.ChangeSiteAppPool(NewPoolName, SiteRootDir))
                                     {
                                         xc.InsertAppPoolLog("--", "--", "--> " + ActionPoolName + "检测时，为站点 " + SiteName + " 创建独立池 " + NewPoolName + "成功，并转移到改池。CPU限制为" + SinglePoolCpuUsage / 1000 + "%，操作为-" + GetCPUAction(1), "font-family:Verdana ; font-weight:bold; color:#336600;");
                                         //删除被处理的池
@@ -1075,7 +1075,7 @@ namespace CpuUsageAPI
 		}
 
 		/// <summary>
-		/// StopAction always writes a log entry and calls DeoxidizeAppPool, even when no pool was
+		/// StopAction always writes a log entry and calls RestoreAppPool, even when no pool was
 		/// being watched. Load, Disposed and the menu items all call it in that state.
 		/// </summary>
 		public void StopAction()
@@ -1085,7 +1085,7 @@ namespace CpuUsageAPI
 			立即处理此池ToolStripMenuItem.Enabled = true;
 			终止池的处理ToolStripMenuItem.Enabled = false;
 			CheckPoolTimer.Stop();
-			spc.DeoxidizeAppPool();
+			spc.RestoreAppPool();
 			UsageTimer.Interval = FlushTime;
 		}
 
@@ -1307,7 +1307,7 @@ namespace CpuUsageAPI
 
 
 			// On a registered copy, start-up ends with StopAction. That resets the menu items,
-			// restores pools through DeoxidizeAppPool and sets the usage timer to FlushTime.
+			// restores pools through RestoreAppPool and sets the usage timer to FlushTime.
 			if (!isReg.TxtOrRegistr())
 				return;
 			else
@@ -1401,13 +1401,13 @@ namespace CpuUsageAPI
 					if (DateTime.Now >= dt2)
 					{
 						//找到站点
-						string guIDID= spc.GetSiteGuidID(SiteGuIDID);
+						string guIDID= spc.GetSiteID(SiteGuIDID);
 						if (guIDID != "")
 						{
 							//找到站点
 							DirectoryEntry root = new DirectoryEntry("IIS://localhost/w3svc/" + guIDID + "/root");
 							//转换回原来的池
-							if (spc.ChengeSiteAppPool(OldPoolName, root))
+							if (spc.ChangeSiteAppPool(OldPoolName, root))
 							{
 								//删除该池
 								hs.Add(name, null);

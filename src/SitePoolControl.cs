@@ -52,7 +52,7 @@ namespace ED.PoolClass
 		/// <summary>
 		/// The pool after _OLD_
 		/// </summary>
-		public string GetOldAPPPName(string PoolName)
+		public string GetOldAppPoolName(string PoolName)
 		{
 			return PoolName.Substring(PoolName.IndexOf("_OLD_") + 5);
 		}
@@ -88,7 +88,7 @@ namespace ED.PoolClass
 		/// <summary>
 		/// The id of the site whose root uses the pool, "" when none
 		/// </summary>
-		public string GetSiteGuidIDByActionPoolName(string PoolName)
+		public string GetSiteIDByActionPoolName(string PoolName)
 		{
 			ArrayList IDs = GetSiteIDsByPoolName(PoolName);
 			return IDs.Count > 0 ? IDs[0].ToString() : "";
@@ -97,7 +97,7 @@ namespace ED.PoolClass
 		/// <summary>
 		/// The id of the site whose description (ServerComment) is given, "" when none
 		/// </summary>
-		public string GetSiteGuidID(string SiteName)
+		public string GetSiteID(string SiteName)
 		{
 			foreach (DirectoryEntry Site in new DirectoryEntry(W3SVC).Children)
 			{
@@ -116,7 +116,7 @@ namespace ED.PoolClass
 			{
 				string CheckPoolName = "Check_AppPool_For_" + SiteID + "_OLD_" + PoolName;
 				if (CreateAppPools(CheckPoolName, 0, 0))
-					ChengeSiteAppPool(CheckPoolName, new DirectoryEntry(W3SVC + "/" + SiteID + "/root"));
+					ChangeSiteAppPool(CheckPoolName, new DirectoryEntry(W3SVC + "/" + SiteID + "/root"));
 			}
 		}
 
@@ -124,7 +124,7 @@ namespace ED.PoolClass
 		/// 还原临时进程池: each site in a temporary pool goes back to its old pool, and each
 		/// emptied temporary pool is deleted. An unregistered copy only moves sites with id &lt; 10.
 		/// </summary>
-		public void DeoxidizeAppPool()
+		public void RestoreAppPool()
 		{
 			bool Registered = new isUserReg().TxtOrRegistr();
 			ArrayList CheckPools = new ArrayList();
@@ -140,7 +140,7 @@ namespace ED.PoolClass
 				{
 					int ID;
 					if (Registered || (int.TryParse(SiteID, out ID) && ID < 10))
-						Emptied &= ChengeSiteAppPool(GetOldAPPPName(PoolName), new DirectoryEntry(W3SVC + "/" + SiteID + "/root"));
+						Emptied &= ChangeSiteAppPool(GetOldAppPoolName(PoolName), new DirectoryEntry(W3SVC + "/" + SiteID + "/root"));
 					else
 						Emptied = false;
 				}
@@ -171,7 +171,7 @@ namespace ED.PoolClass
 		/// <summary>
 		/// Sets the site root's AppPoolId
 		/// </summary>
-		public bool ChengeSiteAppPool(string PoolName, DirectoryEntry SiteRoot)
+		public bool ChangeSiteAppPool(string PoolName, DirectoryEntry SiteRoot)
 		{
 			try
 			{

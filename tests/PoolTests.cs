@@ -58,11 +58,11 @@ namespace IISGost.Tests
 			Assert.Equal("ShopPool", SitePool("2"));
 			Assert.True(spc.IsBeCheckAppPool(SitePool("12")));
 			Assert.False(spc.IsBeCheckAppPool("DefaultAppPool"));
-			Assert.Equal("DefaultAppPool", spc.GetOldAPPPName(SitePool("12")));
-			Assert.Equal("12", spc.GetSiteGuidIDByActionPoolName("Check_AppPool_For_12_OLD_DefaultAppPool"));
-			Assert.Equal("", spc.GetSiteGuidIDByActionPoolName("NoSuchPool"));
+			Assert.Equal("DefaultAppPool", spc.GetOldAppPoolName(SitePool("12")));
+			Assert.Equal("12", spc.GetSiteIDByActionPoolName("Check_AppPool_For_12_OLD_DefaultAppPool"));
+			Assert.Equal("", spc.GetSiteIDByActionPoolName("NoSuchPool"));
 
-			spc.DeoxidizeAppPool();
+			spc.RestoreAppPool();
 			Assert.Equal("DefaultAppPool", SitePool("1"));
 			Assert.Null(Node("/LM/W3SVC/AppPools/Check_AppPool_For_1_OLD_DefaultAppPool"));
 			Assert.Equal("Check_AppPool_For_12_OLD_DefaultAppPool", SitePool("12"));
@@ -83,11 +83,11 @@ namespace IISGost.Tests
 			Assert.True(spc.CreateAppPools("Single_AppPool_For_Blog_Date_20261201_OLD_DefaultAppPool", 1, 5000));
 			Assert.Equal(2, spc.GetSinglePoolCount());
 
-			Assert.Equal("2", spc.GetSiteGuidID("Shop"));
-			Assert.Equal("", spc.GetSiteGuidID("Nobody"));
-			Assert.True(spc.ChengeSiteAppPool(single, new System.DirectoryServices.DirectoryEntry("IIS://localhost/w3svc/2/root")));
+			Assert.Equal("2", spc.GetSiteID("Shop"));
+			Assert.Equal("", spc.GetSiteID("Nobody"));
+			Assert.True(spc.ChangeSiteAppPool(single, new System.DirectoryServices.DirectoryEntry("IIS://localhost/w3svc/2/root")));
 			Assert.Equal(single, SitePool("2"));
-			Assert.False(spc.ChengeSiteAppPool(single, new System.DirectoryServices.DirectoryEntry("IIS://localhost/w3svc/99/root")));
+			Assert.False(spc.ChangeSiteAppPool(single, new System.DirectoryServices.DirectoryEntry("IIS://localhost/w3svc/99/root")));
 
 			spc.DeleteAppPoolByName(single);
 			Assert.Null(Node("/LM/W3SVC/AppPools/" + single));
