@@ -1268,7 +1268,7 @@ namespace CpuUsageAPI
 			//设置应用程序参数
 			IniFile iFile = new IniFile(System.IO.Directory.GetCurrentDirectory().ToString() + "\\Configuration.ini");
 			string DoCheckOnlyw3wp = iFile.ReadString("OtherConfiguration", "Onlyw3wp", "");
-			string DroMiniSizeStart = iFile.ReadString("OtherConfiguration", "MiniSizeStart", "");
+			string DoMiniSizeStart = iFile.ReadString("OtherConfiguration", "MiniSizeStart", "");
 			string DoFlushTime = iFile.ReadString("TimeConfiguration", "FlushTime", "");
 			string DoCheckTime = iFile.ReadString("TimeConfiguration", "DoCheckTime", "");
 			string DRB_Days = iFile.ReadString("TimeConfiguration", "ReBackDay", "");
@@ -1298,7 +1298,7 @@ namespace CpuUsageAPI
 			}
 			// With MiniSizeStart=1 the form starts hidden. It can be brought back from the tray
 			// icon or its menu.
-			if (DroMiniSizeStart == "1")
+			if (DoMiniSizeStart == "1")
 			{
 				this.WindowState = FormWindowState.Minimized;
 				this.Hide();
@@ -1393,19 +1393,19 @@ namespace CpuUsageAPI
 					string OldPoolName = System.Text.RegularExpressions.Regex.Replace(name,"Single_AppPool_For_.{1,}_Date_[0-9]{8}_OLD_","");
 					// The text between "Single_AppPool_For_" and "_Date_" is the site name that
 					// was used when the pool was created.
-					string SiteGuIDID = System.Text.RegularExpressions.Regex.Replace(name,"Single_AppPool_For_","");
-					SiteGuIDID = System.Text.RegularExpressions.Regex.Replace(SiteGuIDID,"_Date_[0-9]{8}_OLD_.{1,}","");
+					string SiteName = System.Text.RegularExpressions.Regex.Replace(name,"Single_AppPool_For_","");
+					SiteName = System.Text.RegularExpressions.Regex.Replace(SiteName,"_Date_[0-9]{8}_OLD_.{1,}","");
 					// A pool becomes due ReBackPoolDays after the date in its name, e.g. 20240105
 					// plus 10 days is due from 2024-01-15.
 					DateTime dt2 = dt.AddDays(ReBackPoolDays);
 					if (DateTime.Now >= dt2)
 					{
 						//找到站点
-						string guIDID= spc.GetSiteID(SiteGuIDID);
-						if (guIDID != "")
+						string SiteID= spc.GetSiteID(SiteName);
+						if (SiteID != "")
 						{
 							//找到站点
-							DirectoryEntry root = new DirectoryEntry("IIS://localhost/w3svc/" + guIDID + "/root");
+							DirectoryEntry root = new DirectoryEntry("IIS://localhost/w3svc/" + SiteID + "/root");
 							//转换回原来的池
 							if (spc.ChangeSiteAppPool(OldPoolName, root))
 							{
