@@ -26,7 +26,7 @@ namespace CpuUsageAPI {
 						strWriter.Close();
 					}
 					finally {
-						if (strWriter != null) ((IDisposable)strWriter).Dispose();
+						if (strWriter != null) strWriter.Dispose();
 					}
 				}
 				// Load runs for both new and existing files, so a file that is not well-formed XML
@@ -60,7 +60,7 @@ namespace CpuUsageAPI {
 						strWriter.Close();
 					}
 					finally {
-						if (strWriter != null) ((IDisposable)strWriter).Dispose();
+						if (strWriter != null) strWriter.Dispose();
 					}
 				}
 				ActionXmlDoc.Load(tempXmlPath);
@@ -234,20 +234,20 @@ namespace CpuUsageAPI {
 		}
 
 		public void HoldActionLog(string HoldPoolName, DateTime HoldDate) {
-			XmlNodeList	TheChildNoteList	=	ActionXmlDoc.SelectSingleNode("Log").ChildNodes;
+			XmlNodeList	TheChildNodeList	=	ActionXmlDoc.SelectSingleNode("Log").ChildNodes;
 			int TheLoopCount				=	0;
 			// Nodes are removed in place from the live child list, so the index only advances when
 			// nothing is removed. After a removal the next node shifts into the same slot;
 			// counting up anyway would skip it.
-			while (TheLoopCount < TheChildNoteList.Count) {
+			while (TheLoopCount < TheChildNodeList.Count) {
 				// Every child of Log must carry both ThePoolName and Date attributes. A child
 				// without them makes the indexer return null and the call throw. Entries are kept
 				// if they belong to HoldPoolName or fall on another day; all other pools' entries
 				// from HoldDate are dropped.
-				if (TheChildNoteList[TheLoopCount].Attributes["ThePoolName"].Value.ToString() != HoldPoolName
+				if (TheChildNodeList[TheLoopCount].Attributes["ThePoolName"].Value.ToString() != HoldPoolName
 				    &&
-				    TheChildNoteList[TheLoopCount].Attributes["Date"].Value.ToString() == HoldDate.ToShortDateString()) {
-					ActionXmlDoc.SelectSingleNode("Log").RemoveChild(TheChildNoteList[TheLoopCount]);
+				    TheChildNodeList[TheLoopCount].Attributes["Date"].Value.ToString() == HoldDate.ToShortDateString()) {
+					ActionXmlDoc.SelectSingleNode("Log").RemoveChild(TheChildNodeList[TheLoopCount]);
 				}
 				else {
 					TheLoopCount++;
@@ -257,11 +257,11 @@ namespace CpuUsageAPI {
 		}
 
 		public void DeleteAllElement() {	//删除当前所有项
-			XmlNodeList TheChildNoteList	=	ActionXmlDoc.SelectSingleNode("Log").ChildNodes;
+			XmlNodeList TheChildNodeList	=	ActionXmlDoc.SelectSingleNode("Log").ChildNodes;
 			// The loop walks backwards because the child list shrinks as nodes are removed. Going
 			// from the end keeps every remaining index valid.
-			for (int i = TheChildNoteList.Count - 1; i >= 0; i--) {
-				ActionXmlDoc.SelectSingleNode("Log").RemoveChild(TheChildNoteList[i]);
+			for (int i = TheChildNodeList.Count - 1; i >= 0; i--) {
+				ActionXmlDoc.SelectSingleNode("Log").RemoveChild(TheChildNodeList[i]);
 			}
 			ActionSave();
 		}
