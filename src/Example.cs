@@ -1057,9 +1057,7 @@ namespace CpuUsageAPI
 		{
 			// The action log is cleared at the start of each watch, so counts left from idle mode
 			// do not count toward a split.
-			XmlControl xc = new XmlControl(2);
-			xc.DeleteAllElement();
-			xc = null;
+			new XmlControl(2).DeleteAllElement();
 			// While a pool is watched, the usage check runs every CutCheckTime. StopAction puts it
 			// back to FlushTime.
 			UsageTimer.Interval = CutCheckTime;
